@@ -28,6 +28,8 @@ public sealed class PokerClient : MonoBehaviour, IGameModuleManager
     private float hasLoadSize;
     public static FriendPokerDelegates.UpdateProgressDelegate updateProgress;
     public static PokerClient Instance => _instance;
+    public const string NativeModuleName = "NativeModule";
+    public const string LuaModuleName = "LuaModule";
 
 	/// <summary>
 	/// Instance is assigned before Initialize runs, because the SDK wrappers and module lookups
