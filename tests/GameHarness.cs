@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Runtime.CompilerServices;
 using System.Threading;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
@@ -87,13 +88,9 @@ internal static class GameHarness
     /// A copy of stubs/update-server with its zips made and its urls pointing at the copy
     /// (file://). Returns the config's url.
     /// </summary>
-    public static string UpdateServer(Action<JObject> editConfig = null)
+    public static string UpdateServer(Action<JObject> editConfig = null, [CallerFilePath] string here = null)
     {
-        string root = AppContext.BaseDirectory;
-        while (!File.Exists(Path.Combine(root, "Game.slnx")))
-        {
-            root = Path.GetDirectoryName(root.TrimEnd(Path.DirectorySeparatorChar));
-        }
+        string root = Path.GetDirectoryName(Path.GetDirectoryName(here));
         string dir = NewDir();
         foreach (string file in Directory.GetFiles(Path.Combine(root, "stubs", "update-server"), "*", SearchOption.AllDirectories))
         {

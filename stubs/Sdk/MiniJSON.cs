@@ -1,0 +1,13 @@
+// Stand-in for the MiniJSON serializer: hands on to Newtonsoft.Json.
+using Newtonsoft.Json;
+
+namespace MiniJSON
+{
+    public static class Json
+    {
+        public static string Serialize(object obj)
+        {
+            return JsonConvert.SerializeObject(obj);
+        }
+    }
+}
