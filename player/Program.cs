@@ -11,10 +11,8 @@ public static class Program
 {
     public static void Main(string[] args)
     {
-        if (args.Length > 0)
-        {
-            PokerConst.HotUpdateInfoURL = args[0];
-        }
+        // The code's own url is a fixed address that no run may call; the default is the local stand-in.
+        PokerConst.HotUpdateInfoURL = args.Length > 0 ? args[0] : "http://127.0.0.1:8000/client_update_config";
         ConcurrentQueue<string> lines = new ConcurrentQueue<string>();
         Thread reader = new Thread(() =>
         {
