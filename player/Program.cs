@@ -30,10 +30,11 @@ public static class Program
         Stopwatch clock = Stopwatch.StartNew();
         while (!Application.quitRequested)
         {
+            // One typed line a frame, so a click's dialog is gone before the next line.
             string line;
-            while (lines.TryDequeue(out line))
+            if (lines.TryDequeue(out line))
             {
-                Type(line);
+                TypeLine(line);
             }
             EngineLoop.Step();
             int frameMs = 1000 / (Application.targetFrameRate > 0 ? Application.targetFrameRate : 30);
@@ -51,7 +52,7 @@ public static class Program
     /// <summary>
     /// pause / resume / quit, "Name.Method arg" as Android's UnitySendMessage, else a button's name.
     /// </summary>
-    static void Type(string line)
+    public static void TypeLine(string line)
     {
         if (line == "pause" || line == "resume")
         {

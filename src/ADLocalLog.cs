@@ -89,7 +89,8 @@ public class ADLocalLog : MonoBehaviour
         }
     }
 
-    // Records date under name; when an earlier date was recorded, minutes and seconds get the whole minutes and the remaining seconds since it.
+    // Records date under name; after an earlier one, gives the whole minutes and the
+    // remaining seconds since it.
     public bool GetTimeInterval(string name, DateTime date, ref int minutes, ref int seconds)
     {
         DateTime last;

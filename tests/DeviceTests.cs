@@ -23,7 +23,7 @@ public class DeviceTests
     // A typed "SDKMgr.Method arg" line: Android's UnitySendMessage.
     static void Device(string method, string arg)
     {
-        GameObject.Find("SDKMgr").SendMessage(method, arg);
+        GameHarness.Click("SDKMgr." + method + " " + arg);
     }
 
     [Fact]
@@ -198,7 +198,7 @@ public class DeviceTests
             mic.SetMaxRecordingTime(level == 1 ? 1 : 60);
             mic.TryStartRecording();
             Assert.Equal("{\"stateCode\":\"0\",\"Method\":\"OnRecordingStart\"}", data[0]);
-            float end = Time.realtimeSinceStartup + 1.2f;
+            float end = Time.realtimeSinceStartup + 1.0f;
             if (level == 3)
             {
                 GameHarness.RunUntil(() => Time.realtimeSinceStartup > end);

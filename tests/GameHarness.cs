@@ -32,6 +32,8 @@ internal static class GameHarness
         GameLogUtil.CloseLogFile();
         IMO.OnRelease();
         PokerClient.updateProgress = null;
+        Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+        Application.platform = RuntimePlatform.Android;
         Application.persistentDataPath = dataPath ?? NewDir();
         Output = new StringWriter();
         Console.SetOut(TextWriter.Synchronized(Output));
@@ -71,10 +73,19 @@ internal static class GameHarness
         return PokerClient.Instance.FSM.CurState != null && PokerClient.Instance.FSM.CurState.ID == (uint)state;
     }
 
-    /// <summary>Clicks the shown button with that name, as a player's tap.</summary>
-    public static void Click(string name)
+    /// <summary>Types a line into the player, as on its stdin: a button's name clicks it.</summary>
+    public static void Click(string line)
     {
-        EventDelegate.Execute(GameObject.Find(name).GetComponent<UIButton>().onClick);
+        Program.TypeLine(line);
+    }
+
+    public static int FreePort()
+    {
+        System.Net.Sockets.TcpListener probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        probe.Start();
+        int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        return port;
     }
 
     public static string NewDir()

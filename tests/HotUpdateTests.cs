@@ -13,9 +13,10 @@ using Xunit;
 
 public class HotUpdateTests
 {
-    static string Run(string url, string data = null, Func<bool> until = null)
+    static string Run(string url, string data = null, Func<bool> until = null, NetworkReachability net = NetworkReachability.ReachableViaLocalAreaNetwork)
     {
         GameHarness.Start(url, data);
+        Application.internetReachability = net;
         Assert.True(GameHarness.RunUntil(until ?? (() => GameHarness.InState(GameStateType.AppRun))));
         return GameHarness.Output.ToString();
     }
@@ -73,35 +74,28 @@ public class HotUpdateTests
     [Fact]
     public void CarrierNetworkAsksUpdateOrSkip()
     {
-        Application.internetReachability = NetworkReachability.ReachableViaCarrierDataNetwork;
-        try
-        {
-            string data = GameHarness.NewDir();
-            string tips = Localizable.GetHotUpgradeTips("0.03");
-            Run(GameHarness.UpdateServer(c => c["MinSvnVersion"] = 0), data, () => Shown(tips));
-            Assert.Contains("Cancel/Label] Skip", GameHarness.Output.ToString());
-            GameHarness.Click("Cancel");
-            Assert.True(GameHarness.InState(GameStateType.AppRun));
-            Assert.False(File.Exists(Path.Combine(Util.LuaDirectory, "Main.lua")));
-            GameHarness.Stop();
+        NetworkReachability carrier = NetworkReachability.ReachableViaCarrierDataNetwork;
+        string data = GameHarness.NewDir();
+        string tips = Localizable.GetHotUpgradeTips("0.03");
+        Run(GameHarness.UpdateServer(c => c["MinSvnVersion"] = 0), data, () => Shown(tips), carrier);
+        Assert.Contains("Cancel/Label] Skip", GameHarness.Output.ToString());
+        GameHarness.Click("Cancel");
+        Assert.True(GameHarness.InState(GameStateType.AppRun));
+        Assert.False(File.Exists(Path.Combine(Util.LuaDirectory, "Main.lua")));
+        GameHarness.Stop();
 
-            string url = GameHarness.UpdateServer();
-            Run(url, data, () => Shown(tips));
-            Assert.Contains("Cancel/Label] Exit", GameHarness.Output.ToString());
-            GameHarness.Click("Confirm");
-            Assert.True(GameHarness.RunUntil(() => GameHarness.InState(GameStateType.AppRun)));
-            Assert.True(File.Exists(Path.Combine(Util.LuaDirectory, "Main.lua")));
-            GameHarness.Stop();
+        string url = GameHarness.UpdateServer();
+        Run(url, data, () => Shown(tips), carrier);
+        Assert.Contains("Cancel/Label] Exit", GameHarness.Output.ToString());
+        GameHarness.Click("Confirm");
+        Assert.True(GameHarness.RunUntil(() => GameHarness.InState(GameStateType.AppRun)));
+        Assert.True(File.Exists(Path.Combine(Util.LuaDirectory, "Main.lua")));
+        GameHarness.Stop();
 
-            Run(url, GameHarness.NewDir(), () => Shown(tips));
-            GameHarness.Click("Cancel");
-            Assert.True(Application.quitRequested);
-            GameHarness.Stop();
-        }
-        finally
-        {
-            Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-        }
+        Run(url, GameHarness.NewDir(), () => Shown(tips), carrier);
+        GameHarness.Click("Cancel");
+        Assert.True(Application.quitRequested);
+        GameHarness.Stop();
     }
 
     [Fact]
@@ -109,7 +103,8 @@ public class HotUpdateTests
     {
         string apk = string.Empty;
         HttpListener http = new HttpListener();
-        http.Prefixes.Add("http://127.0.0.1:18765/");
+        string host = "http://127.0.0.1:" + GameHarness.FreePort() + "/";
+        http.Prefixes.Add(host);
         http.Start();
         new Thread(() =>
         {
@@ -130,7 +125,7 @@ public class HotUpdateTests
         }) { IsBackground = true }.Start();
         try
         {
-            string url = GameHarness.UpdateServer(c => { c["Version"] = "1.0.1"; c["DownLoadURL"] = "http://127.0.0.1:18765/apk/FriendPoker.apk"; });
+            string url = GameHarness.UpdateServer(c => { c["Version"] = "1.0.1"; c["DownLoadURL"] = host + "apk/FriendPoker.apk"; });
             apk = Path.Combine(Server(url), "apk", "FriendPoker.apk");
             Run(url, null, () => Shown(Localizable.NewVersionApp));
             GameHarness.Click("Confirm");
@@ -145,6 +140,14 @@ public class HotUpdateTests
             Assert.True(GameHarness.RunUntil(() => GameHarness.InState(GameStateType.AppRun)));
             Assert.True(File.Exists(Path.Combine(Util.LuaDirectory, "Main.lua")));
             GameHarness.Stop();
+
+            Run(GameHarness.UpdateServer(c => c["MinVersion"] = "1.0.1"), null, () => Shown(Localizable.NewVersionApp));
+            Assert.Contains("Cancel/Label] Exit", GameHarness.Output.ToString());
+            Application.platform = RuntimePlatform.IPhonePlayer;
+            GameHarness.Click("Confirm");
+            Assert.Contains("[OpenURL] " + AppData.HotUpdateData.DownLoadURL, GameHarness.Output.ToString());
+            Assert.True(Application.quitRequested);
+            GameHarness.Stop();
         }
         finally
         {
@@ -158,8 +161,7 @@ public class HotUpdateTests
         string url = GameHarness.UpdateServer();
         string lua = Path.Combine(Server(url), "lua", "Main.zip");
         File.Move(lua, lua + ".away");
-        Application.internetReachability = NetworkReachability.NotReachable;
-        Run(url, null, () => Shown(Localizable.NetWorkError));
+        Run(url, null, () => Shown(Localizable.NetWorkError), NetworkReachability.NotReachable);
         Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         GameHarness.Click("Confirm");
         Assert.True(GameHarness.RunUntil(() => Shown(Localizable.UpgradeError)));

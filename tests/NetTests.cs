@@ -77,22 +77,27 @@ function Take() local g = table.remove(got, 1) if g then return table.unpack(g, 
     {
         StartGame();
         Gears(i => (byte)(i * 37));
-        Enigma.getInstance().SetEncodeIndex(0);
-        Enigma.getInstance().SetDecodeIndex(0);
-        Socket peer = Connect();
-        peer.Send(Frame("one").Concat(Frame("two")).ToArray());
-        byte[] split = Frame("three");
-        peer.Send(split[..5]);
-        Thread.Sleep(100);
-        peer.Send(split[5..]);
-        foreach (string body in new[] { "one", "two", "three" })
+        try
         {
-            InputPacket pack = Assert.IsType<InputPacket>(Next()[0]);
-            Assert.Equal(body, Encoding.ASCII.GetString(pack.body));
-            Assert.Equal(body.Length, pack.length);
+            Enigma.getInstance().SetEncodeIndex(0);
+            Enigma.getInstance().SetDecodeIndex(0);
+            Socket peer = Connect();
+            peer.Send(Frame("one").Concat(Frame("two")).ToArray());
+            byte[] split = Frame("three");
+            peer.Send(split[..5]);
+            Thread.Sleep(100);
+            peer.Send(split[5..]);
+            foreach (string body in new[] { "one", "two", "three" })
+            {
+                InputPacket pack = Assert.IsType<InputPacket>(Next()[0]);
+                Assert.Equal(body, Encoding.ASCII.GetString(pack.body));
+            }
         }
-        Gears(i => 0);
-        GameHarness.Stop();
+        finally
+        {
+            Gears(i => 0);
+            GameHarness.Stop();
+        }
     }
 
     [Fact]
@@ -161,19 +166,25 @@ function Take() local g = table.remove(got, 1) if g then return table.unpack(g, 
         GameHarness.Reset();
         Enigma enigma = Enigma.getInstance();
         Gears(i => (byte)(i * 37));
-        byte[] source = Enumerable.Range(0, 700).Select(i => (byte)i).ToArray();
-        enigma.SetEncodeIndex(200);
-        byte[] coded = enigma.encode(source);
-        enigma.SetDecodeIndex(200);
-        Assert.NotEqual(source, coded);
-        Assert.Equal(source, enigma.decode(coded));
+        try
+        {
+            byte[] source = Enumerable.Range(0, 700).Select(i => (byte)i).ToArray();
+            enigma.SetEncodeIndex(200);
+            byte[] coded = enigma.encode(source);
+            enigma.SetDecodeIndex(200);
+            Assert.NotEqual(source, coded);
+            Assert.Equal(source, enigma.decode(coded));
 
-        // Both streams are now past a turn; an index past the gears leaves each where it is.
-        enigma.SetEncodeIndex(256);
-        byte[] more = enigma.encode(source[..50]);
-        enigma.SetDecodeIndex(300);
-        Assert.Equal(source[..50], enigma.decode(more));
-        Assert.Contains("Index is out of range. Index=300", GameHarness.Output.ToString());
-        Gears(i => 0);
+            // Both streams are now past a turn; an index past the gears leaves each where it is.
+            enigma.SetEncodeIndex(256);
+            byte[] more = enigma.encode(source[..50]);
+            enigma.SetDecodeIndex(300);
+            Assert.Equal(source[..50], enigma.decode(more));
+            Assert.Contains("Index is out of range. Index=300", GameHarness.Output.ToString());
+        }
+        finally
+        {
+            Gears(i => 0);
+        }
     }
 }

@@ -48,11 +48,11 @@ public class StartupTests
     {
         GameHarness.Start(GameHarness.UpdateServer());
         GameHarness.Frames(1);
-        EngineLoop.SendApplicationPause(true);
-        EngineLoop.SendApplicationPause(true);
+        GameHarness.Click("pause");
+        GameHarness.Click("pause");
         Thread.Sleep(20);
-        EngineLoop.SendApplicationPause(false);
-        EngineLoop.SendApplicationPause(false);
+        GameHarness.Click("resume");
+        GameHarness.Click("resume");
         string output = GameHarness.Output.ToString();
         Assert.Single(output.Split('\n'), l => l.Contains("暂停"));
         Assert.Single(output.Split('\n'), l => l.Contains("运行"));
@@ -66,6 +66,8 @@ public class StartupTests
         Assert.True(GameHarness.RunUntil(() => GameHarness.InState(GameStateType.AppRun)));
         Assert.Equal(4, client.ModuleCount);
 
+        GameHarness.Click("quit");
+        Assert.True(Application.quitRequested);
         GameHarness.Stop();
         Assert.Equal(0, client.ModuleCount);
         Assert.Null(client.FSM.CurState);

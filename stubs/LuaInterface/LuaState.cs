@@ -14,7 +14,8 @@ namespace LuaInterface
 
     public class LuaState : IDisposable
     {
-        // C# functions return ERR, msg instead of raising (no longjmp over managed frames); wrap turns that into error().
+        // C# functions return ERR, msg instead of raising (no longjmp over managed frames);
+        // wrap turns that into error().
         const string Prelude = @"
 local ERR, GC, INDEX, TOSTR, WRITE = ...
 local R = {}

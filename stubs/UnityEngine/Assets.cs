@@ -24,11 +24,6 @@ namespace UnityEngine
             string hit = File.Exists(file) ? file : Directory.Exists(dir) ? Directory.GetFiles(dir, Path.GetFileName(file) + ".*").FirstOrDefault() : null;
             return hit == null ? null : new TextAsset(Path.GetFileName(path), File.ReadAllBytes(hit));
         }
-
-        public static T Load<T>(string path) where T : Object
-        {
-            return Load(path) as T;
-        }
     }
 
     // A prefab file: {"name":..,"active":false,"components":["Type"],"children":[..]}.
@@ -89,7 +84,7 @@ namespace UnityEngine
 
     public class TextAsset : Object
     {
-        public byte[] bytes { get; }
+        readonly byte[] bytes;
 
         internal TextAsset(string name, byte[] bytes)
         {
@@ -153,7 +148,6 @@ namespace UnityEngine
 
         public int channels { get; private set; }
 
-        public float length => frequency == 0 ? 0 : (float)samples / frequency;
 
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
         {
@@ -284,24 +278,7 @@ namespace UnityEngine
             return Prefs.TryGetValue(key, out object v) && v is string s ? s : defaultValue;
         }
 
-        public static void SetString(string key, string value)
-        {
-            Prefs[key] = value;
-            Save();
-        }
-
-        public static bool HasKey(string key)
-        {
-            return Prefs.ContainsKey(key);
-        }
-
-        public static void DeleteKey(string key)
-        {
-            Prefs.Remove(key);
-            Save();
-        }
-
-        public static void Save()
+        static void Save()
         {
             System.IO.File.WriteAllText(File, JsonConvert.SerializeObject(Prefs));
         }

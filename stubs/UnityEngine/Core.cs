@@ -134,27 +134,17 @@ namespace UnityEngine
         {
             return min + (float)random.NextDouble() * (max - min);
         }
-
-        public static int Range(int min, int max)
-        {
-            return max > min ? random.Next(min, max) : min;
-        }
     }
 
     public enum KeyCode
     {
         None = 0,
-        Backspace = 8,
-        Return = 13,
-        Escape = 27,
-        Space = 32
+        Escape = 27
     }
 
     public enum FilterMode
     {
-        Point,
-        Bilinear,
-        Trilinear
+        Bilinear
     }
 
     public struct Vector2

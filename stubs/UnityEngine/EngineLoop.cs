@@ -218,7 +218,7 @@ namespace UnityEngine
 
         public static float realtimeSinceStartup => (float)clock.Elapsed.TotalSeconds;
 
-        public static float time { get; private set; }
+        static float time;
 
         public static float deltaTime { get; private set; }
 

@@ -96,10 +96,6 @@ namespace UnityEngine
 
         public Transform transform { get; }
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name) : this(name, true)
         {
         }
@@ -326,11 +322,6 @@ namespace UnityEngine
             p?.children.Remove(this);
             p = to;
             to?.children.Add(this);
-        }
-
-        public Transform GetChild(int index)
-        {
-            return children[index];
         }
 
         // "a/b": a child named a, then its child named b.

@@ -11,10 +11,5 @@ namespace Telvirex.Net
         {
             this.body = body;
         }
-
-        public int length
-        {
-            get { return body.Length; }
-        }
     }
 }
