@@ -127,10 +127,7 @@ function Take() local g = table.remove(got, 1) if g then return table.unpack(g, 
     public void HttpRepliesReachOnNotifyAndFailuresOnSocket()
     {
         StartGame();
-        TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        string url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
-        probe.Stop();
+        string url = "http://127.0.0.1:" + GameHarness.FreePort() + "/";
         using HttpListener server = new HttpListener();
         server.Prefixes.Add(url);
         server.Start();

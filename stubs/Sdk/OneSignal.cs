@@ -1,7 +1,6 @@
 // Stand-in for the OneSignal push SDK: keeps the handlers; Deliver is the push service delivering a notification.
 using System;
 using System.Collections.Generic;
-using Newtonsoft.Json;
 
 public class OneSignal
 {
@@ -105,7 +104,7 @@ namespace OneSignalPush.MiniJSON
     {
         public static string Serialize(object obj)
         {
-            return JsonConvert.SerializeObject(obj);
+            return global::MiniJSON.Json.Serialize(obj);
         }
     }
 }

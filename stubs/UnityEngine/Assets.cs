@@ -148,7 +148,6 @@ namespace UnityEngine
 
         public int channels { get; private set; }
 
-
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
         {
             return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency, data = new float[lengthSamples * channels] };

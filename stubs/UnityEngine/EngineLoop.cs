@@ -218,23 +218,21 @@ namespace UnityEngine
 
         public static float realtimeSinceStartup => (float)clock.Elapsed.TotalSeconds;
 
-        static float time;
-
         public static float deltaTime { get; private set; }
 
         public static float unscaledDeltaTime => deltaTime;
 
         internal static void NewFrame()
         {
-            time = realtimeSinceStartup;
-            deltaTime = time - last;
-            last = time;
+            float now = realtimeSinceStartup;
+            deltaTime = now - last;
+            last = now;
         }
 
         internal static void Reset()
         {
             clock.Restart();
-            time = deltaTime = last = 0;
+            deltaTime = last = 0;
         }
     }
 

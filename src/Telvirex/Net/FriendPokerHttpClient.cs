@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Net.Http;
 using System.Text;
 using System.Threading.Tasks;
@@ -29,7 +28,7 @@ namespace Telvirex.Net
         public event ObjectDelegate HttpErrorHandler;
 
         private static readonly HttpClient http = new HttpClient();
-        private readonly Queue<Action> messages = new Queue<Action>();
+        private readonly MainThreadQueue messages = new MainThreadQueue();
 
         /// <summary>
         /// GET when postData is empty, else POST of postData as a form.
@@ -52,28 +51,13 @@ namespace Telvirex.Net
                 {
                     message = () => HttpErrorHandler?.Invoke(url, e.Message);
                 }
-                lock (messages)
-                {
-                    messages.Enqueue(message);
-                }
+                messages.Post(message);
             });
         }
 
         public void releaseMessage()
         {
-            while (true)
-            {
-                Action message;
-                lock (messages)
-                {
-                    if (messages.Count == 0)
-                    {
-                        return;
-                    }
-                    message = messages.Dequeue();
-                }
-                message();
-            }
+            messages.Release();
         }
     }
 }

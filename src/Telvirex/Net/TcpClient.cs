@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Net.Sockets;
 using System.Threading;
 
@@ -25,7 +24,8 @@ namespace Telvirex.Net
         public event Action<InputPacket> ReceiveTcpHanler;
         public event Action<string> TcpErrorHandler;
 
-        private readonly Queue<Action> messages = new Queue<Action>();
+        private readonly MainThreadQueue messages = new MainThreadQueue();
+        private readonly object socketLock = new object();
         private Socket socket;
 
         /// <summary>
@@ -35,7 +35,7 @@ namespace Telvirex.Net
         {
             disConnect();
             Socket s = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
-            lock (messages)
+            lock (socketLock)
             {
                 socket = s;
             }
@@ -48,7 +48,7 @@ namespace Telvirex.Net
         public void disConnect()
         {
             Socket s;
-            lock (messages)
+            lock (socketLock)
             {
                 s = socket;
                 socket = null;
@@ -61,19 +61,7 @@ namespace Telvirex.Net
 
         public void releasePackets()
         {
-            while (true)
-            {
-                Action message;
-                lock (messages)
-                {
-                    if (messages.Count == 0)
-                    {
-                        return;
-                    }
-                    message = messages.Dequeue();
-                }
-                message();
-            }
+            messages.Release();
         }
 
         private void Read(Socket s, string host, int port)
@@ -88,20 +76,17 @@ namespace Telvirex.Net
                     byte[] body = new byte[head[0] << 24 | head[1] << 16 | head[2] << 8 | head[3]];
                     ReadAll(s, body);
                     InputPacket pack = new InputPacket(Enigma.getInstance().decode(body));
-                    lock (messages)
-                    {
-                        messages.Enqueue(() => ReceiveTcpHanler?.Invoke(pack));
-                    }
+                    messages.Post(() => ReceiveTcpHanler?.Invoke(pack));
                 }
             }
             catch (Exception e)
             {
-                lock (messages)
+                lock (socketLock)
                 {
                     if (socket == s)
                     {
                         socket = null;
-                        messages.Enqueue(() => TcpErrorHandler?.Invoke(e.Message));
+                        messages.Post(() => TcpErrorHandler?.Invoke(e.Message));
                     }
                 }
                 s.Close();
