@@ -5,6 +5,7 @@ using UnityEngine;
 using System.Xml.Serialization;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using Newtonsoft.Json;
 using Telvirex;
 using Telvirex.Net;
@@ -239,8 +240,8 @@ public sealed class AppUpdateState : FriendPokerFSMState
             FileVersionStruct fileData = fileList[i];
             if (!localFileData.ContainsKey(fileData.name) || localFileData[fileData.name] != fileData.md5)
             {
-                downloadList.Add(FileStruct.CreateDownloadFile(fileData.name, FileType.Lua, float.Parse(fileData.size),fileData.md5, AppData.HotUpdateData.GetLuaPath() + fileData.name + ".zip", string.Empty));
-                downloadTotalSize += float.Parse(fileData.size);
+                downloadList.Add(FileStruct.CreateDownloadFile(fileData.name, FileType.Lua, float.Parse(fileData.size, CultureInfo.InvariantCulture),fileData.md5, AppData.HotUpdateData.GetLuaPath() + fileData.name + ".zip", string.Empty));
+                downloadTotalSize += float.Parse(fileData.size, CultureInfo.InvariantCulture);
             }
         }
         Debug.LogWarning(string.Format("更新大小 +Lua:{0}", downloadTotalSize));
@@ -283,7 +284,7 @@ public sealed class AppUpdateState : FriendPokerFSMState
             //不在本地，或者本地版本不一致
             if (!localFileData.ContainsKey(kv.Key) || localFileData[kv.Key] != kv.Value)
             {
-                float fileSize = float.Parse(serverSizeMap.TryGetValue(kv.Key, out size) ? size : "0");
+                float fileSize = float.Parse(serverSizeMap.TryGetValue(kv.Key, out size) ? size : "0", CultureInfo.InvariantCulture);
                 //下载
                 downloadList.Add(FileStruct.CreateDownloadFile(kv.Key, FileType.Resource, fileSize, kv.Value, AppData.HotUpdateData.GetBundlePath() + kv.Key + ".zip", Util.GetBundleLocalPathByName(kv.Key)));
                 downloadTotalSize+= fileSize;
@@ -450,7 +451,7 @@ public sealed class AppUpdateState : FriendPokerFSMState
                             }
                             else
                             {
-                                DownloadApk();
+                                cancelEvent();
                             }
                         }, Localizable.UseFlow, string.Empty);
 
@@ -490,7 +491,11 @@ public sealed class AppUpdateState : FriendPokerFSMState
         PokerClient.UpdateProgress(string.Empty, -1);
 
         HttpWebRequest webRequest = (HttpWebRequest)WebRequest.Create(url);//创建连接
-        long size = webRequest.GetResponse().ContentLength;//获得文件大小
+        long size;
+        using (WebResponse response = webRequest.GetResponse())
+        {
+            size = response.ContentLength;//获得文件大小
+        }
         float sizeM = size * 1.0f / 1024 / 1024;
         CoroutineManager.AddCoroutine(PokerClient.Instance.ReLoadRes(url, null, OnFinishApk, null, sizeM, sizeM));
     }

@@ -9,10 +9,10 @@ public class DateUtils  {
      */
     public static DateTime GetDateTime(int timeStamp)
     {
-        DateTime dtStart = TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1)); // 当地时区
+        DateTime dtStart = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
         long lTime = ((long)timeStamp * 10000000);
         TimeSpan toNow = new TimeSpan(lTime);
-        return dtStart.Add(toNow);
+        return TimeZone.CurrentTimeZone.ToLocalTime(dtStart.Add(toNow)); // 当地时区
     }
 
 }

@@ -42,8 +42,8 @@ public class InputModule : ToolBaseModule<string>
 
 	public void RemoveKey (string key, string luaEvtID)
 	{
-		if (keyListenerList.Contains (key)) {
-			// Removes the key from polling even if other Lua events are still registered for it.
+		if (keyListenerList.Contains (key) && !HasOtherOperation (key, luaEvtID)) {
+			// Stops polling the key only when no other Lua event is registered for it.
 			keyListenerList.Remove (key);
 		}
 		RemoveOperationType (key, luaEvtID);
@@ -60,7 +60,7 @@ public class InputModule : ToolBaseModule<string>
 
 	public void RemoveInputAxis (string key, string luaEvtID)
 	{
-		if (inputAxisKeyList.Contains (key)) {
+		if (inputAxisKeyList.Contains (key) && !HasOtherOperation (key, luaEvtID)) {
 			inputAxisKeyList.Remove (key);
 		}
 		RemoveOperationType (key, luaEvtID);

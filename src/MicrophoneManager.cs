@@ -47,7 +47,7 @@ public class MicrophoneManager : VoiceControllerBase
 	/// </summary>
 	bool needFinishCallBack = true;
 	//丢包率
-	public float PacketLoss = 0.1f;
+	public float PacketLoss = 0f;
 
 	public override bool IsLocal {
 		get {
@@ -133,8 +133,8 @@ public class MicrophoneManager : VoiceControllerBase
 	protected override void OnAudioDataEncoded(VoicePacketWrapper encodedFrame)   
 	{   
 
-		// Dropped packets never reach voiceArr, so they are missing from the finished data.
-		if (UnityEngine.Random.Range(0f, 1f) <= PacketLoss)
+		// Only a PacketLoss above 0 drops packets; a dropped one is missing from the finished data.
+		if (UnityEngine.Random.Range(0f, 1f) < PacketLoss)
 		{   
 			return; // Discard packet   
 		}   
@@ -203,11 +203,11 @@ public class MicrophoneManager : VoiceControllerBase
 
 		FastList<byte> allByteData = null;
 		bool tempBool = true;
-		for(int i = 0, imax = allData.Length; i < imax; i++)
+		for(int i = 0, imax = allData.Length; i <= imax; i++)
 		{   
-			byte tempValue = allData[i];
-			// A frame is sent only when the next one begins, so the last frame in allData is
-			// released without being played.
+			byte tempValue = i < imax ? allData[i] : (byte)0;
+			// A frame is sent when the next one begins; the last one at i == imax, the end of
+			// allData.
 			if(i == start)   
 			{ 
 				if(i > 0){

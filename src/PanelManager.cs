@@ -70,6 +70,8 @@ public class PanelManager
 		PanelVo panelVo;
 		if (panelDic.TryGetValue (prefabPath, out panelVo))
 		{
+			// A deferred scene panel that is opened again is no longer waiting to be destroyed.
+			waitDestroyPanel.Remove (panelVo);
 			panelVo.panelGo.SetActive(true);
 			return panelVo.panelGo;
 		}

@@ -388,7 +388,8 @@ public sealed class PokerClient : MonoBehaviour, IGameModuleManager
 					}
 					else if (passTime == 0)
 					{
-						curNetSpeed = TransformNetSpeedStr(hasLoadSize, passTime);
+						// No time has passed, so there is no speed to show yet.
+						curNetSpeed = string.Empty;
 					}
 					// A totalSize of 0 falls back to this file's own progress, which avoids
 					// dividing by zero.
@@ -420,6 +421,9 @@ public sealed class PokerClient : MonoBehaviour, IGameModuleManager
             }
 			if (!success)
 			{
+				// The failed attempt's share leaves the batch total, as a retry loads the file anew.
+				curTotalSize -= curFileHasLoadSize;
+				www.Dispose();
 				// A caller-supplied errorEvent replaces the built-in retry or quit prompt.
 				if (errorEvent != null)
 				{

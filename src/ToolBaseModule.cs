@@ -91,6 +91,16 @@ public class ToolBaseModule<T> : IGameModule
         }
     }
 
+    /// <summary>
+    /// Whether an id other than this one is registered under the type, or queued to be.
+    /// </summary>
+    protected bool HasOtherOperation(T type, string id)
+    {
+        List<string> ids;
+        return (registerTypeMap.TryGetValue(type, out ids) && ids.Exists(other => other != id))
+            || (tempRegisterMap.TryGetValue(type, out ids) && ids.Exists(other => other != id));
+    }
+
     protected void Execute(MultiArgsDelegate callBackFunc, T type, params object[] agrs)
     {
         // Nothing runs and the queues stay pending when the callback is null or the type has no
@@ -100,12 +110,19 @@ public class ToolBaseModule<T> : IGameModule
             isExecute = true;
             //遍历所有注册的回调
             List<string> idList = registerTypeMap[type];
-            // The count is read once, before the loop. Queuing keeps it valid.
-            for (int i = 0, j = idList.Count; i < j; i++)
+            // The count is read once, before the loop. Queuing keeps it valid. A callback that
+            // throws still ends the pass.
+            try
             {
-                callBackFunc(idList[i], agrs);
+                for (int i = 0, j = idList.Count; i < j; i++)
+                {
+                    callBackFunc(idList[i], agrs);
+                }
             }
-            isExecute = false;
+            finally
+            {
+                isExecute = false;
+            }
 
             // Queued removals are applied before queued registrations. An id both removed and
             // added during one pass therefore ends up registered, with a warning if it was not

@@ -128,8 +128,11 @@ public class WWWFileUtil
 			Debug.LogWarning ("LoadCacheOrDownload Error: " + www.error + ". url=" + newURL);
 			PokerClient.Instance.FindModule<LuaModule> (PokerClient.LuaModuleName).HandleFileDownload (url, www);
 		} else {
-			if (www.texture != null) {
-				Debug.LogWarning (www.texture.width + " :: " + www.texture.height);
+			// Each read of www.texture makes a new texture, so it is read once and destroyed.
+			Texture2D texture = www.texture;
+			if (texture != null) {
+				Debug.LogWarning (texture.width + " :: " + texture.height);
+				UnityEngine.Object.Destroy (texture);
 			}
 			PokerClient.Instance.FindModule<LuaModule> (PokerClient.LuaModuleName).HandleFileDownload (url, www);
 
@@ -146,8 +149,8 @@ public class WWWFileUtil
 	}
 
 	/// <summary>
-	/// Returns false when the file is missing or any exception is thrown while reading or decoding,
-	/// leaving comp unchanged.
+	/// Returns false when the file is missing, holds no image, or reading it throws, leaving comp
+	/// unchanged.
 	/// </summary>
 	public static bool SetTextureFromCache(UITexture comp, string nativePath)
 	{
@@ -166,7 +169,10 @@ public class WWWFileUtil
 				Texture2D tempTexture = new Texture2D (2, 2);
 				tempTexture.anisoLevel = 3;
 				tempTexture.filterMode = FilterMode.Bilinear;
-				tempTexture.LoadImage (bytes);
+				if (!tempTexture.LoadImage (bytes)) {
+					UnityEngine.Object.Destroy (tempTexture);
+					return false;
+				}
 				comp.mainTexture = tempTexture;
 				return true;
 			} catch (Exception) {
@@ -208,8 +214,13 @@ public class WWWFileUtil
 				Texture2D tempTexture = new Texture2D (2, 2);
 				tempTexture.anisoLevel = 3;
 				tempTexture.filterMode = FilterMode.Bilinear;
-				tempTexture.LoadImage (bytes);
-				PokerClient.Instance.FindModule<LuaModule>(PokerClient.LuaModuleName).HandleTextureDownload (url, true, tempTexture);
+				bool loaded = tempTexture.LoadImage (bytes);
+				if (!loaded) {
+					// A cache file that holds no image is dropped, so the next request downloads it.
+					File.Delete (newURL);
+					UnityEngine.Object.Destroy (tempTexture);
+				}
+				PokerClient.Instance.FindModule<LuaModule>(PokerClient.LuaModuleName).HandleTextureDownload (url, loaded, loaded ? tempTexture : null);
 
 
 			}catch(Exception e) {

@@ -179,6 +179,17 @@ public class DeviceTests
         Input.SetAxis("Horizontal", 1);
         GameHarness.Frames(2);
         Assert.Equal(4, got.Count);
+
+        // A key or axis that another event still listens to stays polled.
+        InputManager.Instance.RegisterKey("escape", "a");
+        InputManager.Instance.RegisterKey("escape", "b");
+        InputManager.Instance.RemoveKey("escape", "a");
+        InputManager.Instance.RegisterInputAxis("Horizontal", "x");
+        InputManager.Instance.RegisterInputAxis("Horizontal", "y");
+        InputManager.Instance.RemoveInputAxis("Horizontal", "x");
+        Input.SetKeyUp("escape");
+        GameHarness.Frames(2);
+        Assert.Equal(new[] { "b ", "y 1", "y 1" }, got.GetRange(4, got.Count - 4));
     }
 
     [Fact]
@@ -207,6 +218,15 @@ public class DeviceTests
             Assert.True(GameHarness.RunUntil(() => data.Count == 2, 5));
             VoiceData voice = (VoiceData)data[1];
             Assert.Equal(1, voice.length);
+            int samples = 0;
+            for (int i = 0; i < voice.byteData.Length; i += voice.byteData[i])
+            {
+                samples += BitConverter.ToInt32(voice.byteData, i + 6);
+            }
+            if (level == 1)
+            {
+                Assert.Equal(8000, samples);
+            }
             AudioClip clip = mic.Decode(voice.length, voice.byteData);
             Assert.Equal(level == 1 ? 8000 : 32000, clip.frequency);
             Assert.Equal(clip.frequency, clip.samples);

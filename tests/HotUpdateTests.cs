@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.IO.Compression;
 using System.Net;
@@ -77,7 +78,17 @@ public class HotUpdateTests
         NetworkReachability carrier = NetworkReachability.ReachableViaCarrierDataNetwork;
         string data = GameHarness.NewDir();
         string tips = Localizable.GetHotUpgradeTips("0.03");
-        Run(GameHarness.UpdateServer(c => c["MinSvnVersion"] = 0), data, () => Shown(tips), carrier);
+        // The server's sizes are read alike where the device writes a decimal comma.
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            Run(GameHarness.UpdateServer(c => c["MinSvnVersion"] = 0), data, () => Shown(Localizable.GetHotUpgradeTips("0,03")), carrier);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
         Assert.Contains("Cancel/Label] Skip", GameHarness.Output.ToString());
         GameHarness.Click("Cancel");
         Assert.True(GameHarness.InState(GameStateType.AppRun));

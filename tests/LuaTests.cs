@@ -191,6 +191,17 @@ end");
         GameHarness.Output.GetStringBuilder().Clear();
         util.WWWLoadTextureFromCacheOrDownload(pngUrl, 1, texCache);
         Assert.True(GameHarness.RunUntil(() => Out.Contains(texLine)));
+        UITexture shown = new GameObject("Avatar").AddComponent<UITexture>();
+        Assert.True(WWWFileUtil.SetTextureFromCache(shown, texCache));
+        Assert.Equal(3, shown.mainTexture.width);
+
+        // A cache file that is no image: no texture, and the file goes so the next load downloads.
+        File.WriteAllText(texCache, "cut");
+        Assert.False(WWWFileUtil.SetTextureFromCache(shown, texCache));
+        Assert.Equal(3, shown.mainTexture.width);
+        util.WWWLoadTextureFromCacheOrDownload(pngUrl, 1, texCache);
+        Assert.True(GameHarness.RunUntil(() => Out.Contains("LuaAPI.Http.OnTextureDownload\t" + pngUrl + "\tfalse\tnil")));
+        Assert.False(File.Exists(texCache));
 
         using (LogServer server = new LogServer { Delay = 300 })
         {

@@ -108,6 +108,13 @@ public class UiTests
         Assert.False(dialog);
         Assert.True(again);
 
+        // A deferred scene panel that is opened again leaves the wait list.
+        panels.OnDestroy(PokerConst.LoadingViewPath);
+        Assert.Same(again, panels.CreatePanel(PokerConst.LoadingViewPath, "Loading", true));
+        panels.CreatePanel(TipsPath, "Tips", true);
+        GameHarness.Frames(1);
+        Assert.True(again);
+
         IMO.OnRelease();
         Assert.NotSame(panels, IMO.PanelManager);
         Assert.NotSame(root, IMO.UIRoot);

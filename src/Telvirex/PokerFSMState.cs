@@ -89,7 +89,7 @@ namespace Telvirex
 
 		/// <summary>
 		/// CurState must be set before the first call, which runs its OnEnter with no previous
-		/// state.
+		/// state, unless ChangeState has already entered one.
 		/// </summary>
 		public void Update(float delta, float unscale)
 		{
@@ -107,6 +107,7 @@ namespace Telvirex
 			{
 				CurState.OnLeave();
 				CurState = null;
+				PreState = null;
 			}
 		}
 
@@ -140,6 +141,7 @@ namespace Telvirex
 			}
 
 			CurState = NextState;
+			IsInit = true;
 			CurState.OnEnter(PreState);
 
 			return true;
