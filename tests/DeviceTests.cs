@@ -218,13 +218,13 @@ public class DeviceTests
             Assert.True(GameHarness.RunUntil(() => data.Count == 2, 5));
             VoiceData voice = (VoiceData)data[1];
             Assert.Equal(1, voice.length);
-            int samples = 0;
-            for (int i = 0; i < voice.byteData.Length; i += voice.byteData[i])
-            {
-                samples += BitConverter.ToInt32(voice.byteData, i + 6);
-            }
             if (level == 1)
             {
+                int samples = 0;
+                for (int i = 0; i < voice.byteData.Length; i += voice.byteData[i])
+                {
+                    samples += BitConverter.ToInt32(voice.byteData, i + 6);
+                }
                 Assert.Equal(8000, samples);
             }
             AudioClip clip = mic.Decode(voice.length, voice.byteData);
